@@ -1,0 +1,123 @@
+using System;
+using System.Text;
+using System.Net;
+using System.Net.Sockets;
+using System.IO;
+using System.Windows.Forms;
+using Ionic.Zip;
+
+namespace Locker_gui
+{
+    static class Backend
+    {
+        private static string ipDomain = "primary.update-server.example";
+
+        public static EventHandler UpdateComplete;
+        public static EventHandler<Exception> UpdateFailed;
+
+        public static string ReceiveVersion(string subDomain = null)
+        {
+            try
+            {
+                TcpClient tcpclnt = new TcpClient();
+
+                if (subDomain != null)
+                {
+                    ipDomain = subDomain;
+                }
+
+                var result = tcpclnt.BeginConnect(Dns.GetHostAddresses(ipDomain)[0], 9080, null, null);
+                bool success = result.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(1));
+
+                if (!success)
+                {
+                    throw new Exception("Failed to connect server");
+                }
+                tcpclnt.SendTimeout = 2000;
+                tcpclnt.ReceiveTimeout = 2000;
+                
+                NetworkStream stream = tcpclnt.GetStream();
+
+                Byte[] data = Encoding.UTF8.GetBytes("v");
+                stream.Write(data, 0, data.Length);
+
+                byte[] buffer = new byte[5];
+                stream.Read(buffer, 0, buffer.Length);
+
+                float version = BitConverter.ToSingle(buffer, 0);
+
+                stream.Close();
+                tcpclnt.Close();
+
+                return version.ToString().Trim();
+            }
+            catch (Exception)
+            {
+                return null;       
+            }
+            
+        }
+
+        public static void ReceiveUpdateFile()
+        {
+            try
+            {
+                TcpClient tcpclnt = new TcpClient();
+
+                var result = tcpclnt.BeginConnect(Dns.GetHostAddresses(ipDomain)[0], 9080, null, null);
+                bool success = result.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(1));
+
+                if (!success)
+                {
+                    throw new Exception("Failed to connect server");
+                }
+                tcpclnt.SendTimeout = 2000;
+                tcpclnt.ReceiveTimeout = 4000;
+
+                NetworkStream stream = tcpclnt.GetStream();
+
+                Byte[] data = Encoding.UTF8.GetBytes("u");
+                stream.Write(data, 0, data.Length);
+
+                using (FileStream writefile = File.Create(Path.Combine(Application.StartupPath, "Update.zip")))
+                {
+                    int numByteRead;
+                    byte[] buffer = new byte[4096];
+
+                    while ((numByteRead = stream.Read(buffer, 0, buffer.Length)) != 0)
+                    {
+                        writefile.Write(buffer, 0, numByteRead);
+                    }
+                }
+                stream.Close();
+                tcpclnt.Close();
+
+                if (!File.Exists(Path.Combine(Application.StartupPath, "Update.zip")))
+                {
+                    throw new FileNotFoundException("For unknown reasons file deleted");
+                }
+
+                using (ZipFile readZip = ZipFile.Read(Path.Combine(Application.StartupPath, "Update.zip")))
+                {
+                    readZip.ExtractAll(Path.Combine(Application.StartupPath), ExtractExistingFileAction.OverwriteSilently);
+
+                    foreach (ZipEntry entry in readZip)
+                    {
+                        if (!File.Exists(Path.Combine(Application.StartupPath, entry.FileName)))
+                        {
+                            throw new FileNotFoundException("For unknown reasons file deleted");
+                        }
+                    }
+                }
+
+                UpdateComplete(null, null);
+            }
+            catch (Exception ex)
+            {
+                UpdateFailed(null, ex);
+            }
+        }
+
+        
+    }
+}
