@@ -30,7 +30,7 @@ namespace Locker_gui
             if (isnew)
             {
                 // clear the converted files from locker automatically
-                using (RegistryKey registryKey = Registry.CurrentUser.OpenSubKey(@"Software\Classes\Locker", true))
+                using (RegistryKey registryKey = Registry.CurrentUser.CreateSubKey(@"Software\Classes\Locker"))
                 {
                     registryKey.DeleteSubKey("Temp", false);
                 }
