@@ -77,49 +77,60 @@ static Window search(Window w, const char *title)
     return found;
 }
 
-/* the window is an X window's id; errors are noted, not fatal */
-static intptr_t call_x(Window w, int focus, const char *title)
-{
-    XErrorHandler old;
+/* calls between begin and end note X errors instead of ending the process */
+static XErrorHandler old_handler;
 
+static int begin(void)
+{
     if (display == NULL && (display = XOpenDisplay(NULL)) == NULL)
     {
         return 0;
     }
     failed = 0;
-    old = XSetErrorHandler(note_error);
-    if (title != NULL)
-    {
-        w = search(DefaultRootWindow(display), title);
-    }
-    else if (focus)
-    {
-        XRaiseWindow(display, w);
-        XSetInputFocus(display, w, RevertToParent, CurrentTime);
-    }
-    else
-    {
-        XMapRaised(display, w);
-    }
-    XSync(display, False);
-    XSetErrorHandler(old);
-    return title != NULL ? (intptr_t)w : !failed;
+    old_handler = XSetErrorHandler(note_error);
+    return 1;
 }
 
+static int end(void)
+{
+    XSync(display, False);
+    XSetErrorHandler(old_handler);
+    return !failed;
+}
+
+/* the window is an X window's id */
 intptr_t FindWindow(const uint16_t *class_name, const uint16_t *title)
 {
     char name[1024];
+    Window w;
 
+    if (!begin())
+    {
+        return 0;
+    }
     to_utf8(title, name, sizeof name);
-    return call_x(0, 0, name);
+    w = search(DefaultRootWindow(display), name);
+    end();
+    return w;
 }
 
 int ShowWindow(intptr_t hwnd, int cmd)
 {
-    return hwnd != 0 && call_x(hwnd, 0, NULL) != 0;
+    if (hwnd == 0 || !begin())
+    {
+        return 0;
+    }
+    XMapRaised(display, hwnd);
+    return end();
 }
 
 int SetForegroundWindow(intptr_t hwnd)
 {
-    return hwnd != 0 && call_x(hwnd, 1, NULL) != 0;
+    if (hwnd == 0 || !begin())
+    {
+        return 0;
+    }
+    XRaiseWindow(display, hwnd);
+    XSetInputFocus(display, hwnd, RevertToParent, CurrentTime);
+    return end();
 }
