@@ -9,12 +9,12 @@ namespace Locker_gui.Tests
 {
     public class MainTests
     {
-        private static Main Open(string file, string password, bool autoDel)
+        private static Main Open(string file, bool autoDel)
         {
             Main main = new Main(autoDel, new[] { "startup", file });
             main.ShowMessage = (text, caption) => throw new IOException(text);
             main.Show();
-            main.passwordBox.Text = password;
+            main.passwordBox.Text = "pw";
             return main;
         }
 
@@ -24,7 +24,7 @@ namespace Locker_gui.Tests
             string file = Path.GetTempFileName();
             File.WriteAllBytes(file, new byte[] { 1, 2, 3 });
 
-            using (Main main = Open(file, "pw", true))
+            using (Main main = Open(file, true))
             {
                 Assert.Equal(file, Assert.Single(main.fileList.Items));
                 main.lockButton.PerformClick();
@@ -45,7 +45,7 @@ namespace Locker_gui.Tests
             string file = Path.GetTempFileName();
             File.WriteAllText(file, "secret");
 
-            using (Main main = Open(file, "pw", false))
+            using (Main main = Open(file, false))
             {
                 main.lockButton.PerformClick();
                 string shown = null;
