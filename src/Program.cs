@@ -8,7 +8,7 @@ namespace Locker_gui
 {
     static class Program
     {
-        static public Mutex mtex;
+        static public Mutex mutex;
 
         [DllImport("USER32.DLL", CharSet = CharSet.Unicode)]
         public static extern IntPtr FindWindow(string lpClassName, string lpWindowName);
@@ -25,7 +25,7 @@ namespace Locker_gui
         {
             bool isnew;
             
-            mtex = new Mutex(true, "Locker", out isnew);
+            mutex = new Mutex(true, "Locker", out isnew);
 
             if (isnew)
             {
