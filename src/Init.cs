@@ -63,7 +63,7 @@ namespace Locker_gui
             }
         }
 
-        public static void Initalize(string[] args)
+        public static void Initialize(string[] args)
         {
             arg = args;
 

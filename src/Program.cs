@@ -35,7 +35,7 @@ namespace Locker_gui
                     registryKey.DeleteSubKey("Temp", false);
                 }
 
-                Init.Initalize(args);
+                Init.Initialize(args);
             }
             else
             {
