@@ -21,12 +21,12 @@ namespace Locker_gui
         [DllImport("kernel32")]
         static extern int GetPrivateProfileString(string section, string key, string def, StringBuilder retVal, int size, string filePath);
 
-        private static bool GetParseUserInfo(string section)
+        private static bool GetParseUserInfo(string key)
         {
             try
             {
                 StringBuilder ret = new StringBuilder();
-                GetPrivateProfileString(" User Options ", section, "error", ret, 10, Application.StartupPath + "\\Locker_setting.ini");
+                GetPrivateProfileString(" User Options ", key, "error", ret, 10, Application.StartupPath + "\\Locker_setting.ini");
                 if (ret.ToString().Trim() == "true" || ret.ToString().Trim() == "True")
                 {
                     return true;
@@ -52,7 +52,7 @@ namespace Locker_gui
             }
         }
 
-        private static void SetParseUserInfo(string ServerVersion)
+        private static void SetParseVersionInfo(string ServerVersion)
         {
             try
             {
@@ -175,7 +175,7 @@ namespace Locker_gui
             {
             }
 
-            SetParseUserInfo(ServerVersion);
+            SetParseVersionInfo(ServerVersion);
             ExecuteLockerMain();
         }
 

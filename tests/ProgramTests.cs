@@ -31,7 +31,7 @@ namespace Locker_gui.Tests
                 Assert.Equal(false, Call(typeof(Init), "GetParseUserInfo", ":: AutoDelete "));
                 Assert.Equal("1.0", Call(typeof(Init), "GetParseVersionInfo"));
 
-                Call(typeof(Init), "SetParseUserInfo", "2.5");
+                Call(typeof(Init), "SetParseVersionInfo", "2.5");
                 Assert.Equal("2.5", Call(typeof(Init), "GetParseVersionInfo"));
                 Assert.Equal(true, Call(typeof(Init), "GetParseUserInfo", ":: Update "));
             }
