@@ -19,24 +19,24 @@ namespace Locker_gui
         {
             try
             {
-                TcpClient tcpclnt = new TcpClient();
+                TcpClient tcpClient = new TcpClient();
 
                 if (subDomain != null)
                 {
                     ipDomain = subDomain;
                 }
 
-                var result = tcpclnt.BeginConnect(Dns.GetHostAddresses(ipDomain)[0], 9080, null, null);
+                var result = tcpClient.BeginConnect(Dns.GetHostAddresses(ipDomain)[0], 9080, null, null);
                 bool success = result.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(1));
 
                 if (!success)
                 {
                     throw new Exception("Failed to connect server");
                 }
-                tcpclnt.SendTimeout = 2000;
-                tcpclnt.ReceiveTimeout = 2000;
+                tcpClient.SendTimeout = 2000;
+                tcpClient.ReceiveTimeout = 2000;
                 
-                NetworkStream stream = tcpclnt.GetStream();
+                NetworkStream stream = tcpClient.GetStream();
 
                 Byte[] data = Encoding.UTF8.GetBytes("v");
                 stream.Write(data, 0, data.Length);
@@ -47,7 +47,7 @@ namespace Locker_gui
                 float version = BitConverter.ToSingle(buffer, 0);
 
                 stream.Close();
-                tcpclnt.Close();
+                tcpClient.Close();
 
                 return version.ToString().Trim();
             }
@@ -62,19 +62,19 @@ namespace Locker_gui
         {
             try
             {
-                TcpClient tcpclnt = new TcpClient();
+                TcpClient tcpClient = new TcpClient();
 
-                var result = tcpclnt.BeginConnect(Dns.GetHostAddresses(ipDomain)[0], 9080, null, null);
+                var result = tcpClient.BeginConnect(Dns.GetHostAddresses(ipDomain)[0], 9080, null, null);
                 bool success = result.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(1));
 
                 if (!success)
                 {
                     throw new Exception("Failed to connect server");
                 }
-                tcpclnt.SendTimeout = 2000;
-                tcpclnt.ReceiveTimeout = 4000;
+                tcpClient.SendTimeout = 2000;
+                tcpClient.ReceiveTimeout = 4000;
 
-                NetworkStream stream = tcpclnt.GetStream();
+                NetworkStream stream = tcpClient.GetStream();
 
                 Byte[] data = Encoding.UTF8.GetBytes("u");
                 stream.Write(data, 0, data.Length);
@@ -90,7 +90,7 @@ namespace Locker_gui
                     }
                 }
                 stream.Close();
-                tcpclnt.Close();
+                tcpClient.Close();
 
                 if (!File.Exists(Path.Combine(Application.StartupPath, "Update.zip")))
                 {
