@@ -99,7 +99,7 @@ namespace Locker_gui
 
                 using (ZipFile readZip = ZipFile.Read(Path.Combine(Application.StartupPath, "Update.zip")))
                 {
-                    readZip.ExtractAll(Path.Combine(Application.StartupPath), ExtractExistingFileAction.OverwriteSilently);
+                    readZip.ExtractAll(Application.StartupPath, ExtractExistingFileAction.OverwriteSilently);
 
                     foreach (ZipEntry entry in readZip)
                     {
