@@ -103,7 +103,7 @@ namespace Locker_gui
 
                     foreach (ZipEntry entry in readZip)
                     {
-                        if (!File.Exists(Path.Combine(Application.StartupPath, entry.FileName)))
+                        if (!entry.IsDirectory && !File.Exists(Path.Combine(Application.StartupPath, entry.FileName)))
                         {
                             throw new FileNotFoundException("For unknown reasons file deleted");
                         }

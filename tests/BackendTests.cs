@@ -66,6 +66,7 @@ namespace Locker_gui.Tests
             using (ZipFile zip = new ZipFile())
             {
                 zip.AddEntry("update_probe.txt", "new");
+                zip.AddDirectoryByName("update_probe_dir");
                 zip.Save(zipFile);
             }
 
@@ -77,6 +78,7 @@ namespace Locker_gui.Tests
             finally
             {
                 File.Delete(extracted);
+                Directory.Delete(Path.Combine(Application.StartupPath, "update_probe_dir"));
                 File.Delete(zipFile);
             }
         }
