@@ -109,13 +109,14 @@ namespace Locker_gui
                         }
                     }
                 }
-
-                UpdateComplete(null, null);
             }
             catch (Exception ex)
             {
                 UpdateFailed(null, ex);
+                return;
             }
+
+            UpdateComplete(null, null);
         }
 
         
