@@ -19,37 +19,38 @@ namespace Locker_gui
         {
             try
             {
-                TcpClient tcpClient = new TcpClient();
-
-                if (subDomain != null)
+                using (TcpClient tcpClient = new TcpClient())
                 {
-                    ipDomain = subDomain;
-                }
+                    if (subDomain != null)
+                    {
+                        ipDomain = subDomain;
+                    }
 
-                var result = tcpClient.BeginConnect(Dns.GetHostAddresses(ipDomain)[0], 9080, null, null);
-                bool success = result.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(1));
+                    var result = tcpClient.BeginConnect(Dns.GetHostAddresses(ipDomain)[0], 9080, null, null);
+                    bool success = result.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(1));
 
-                if (!success)
-                {
-                    throw new Exception("Failed to connect server");
-                }
-                tcpClient.SendTimeout = 2000;
-                tcpClient.ReceiveTimeout = 2000;
+                    if (!success)
+                    {
+                        throw new Exception("Failed to connect server");
+                    }
+                    tcpClient.SendTimeout = 2000;
+                    tcpClient.ReceiveTimeout = 2000;
                 
-                NetworkStream stream = tcpClient.GetStream();
+                    NetworkStream stream = tcpClient.GetStream();
 
-                Byte[] data = Encoding.UTF8.GetBytes("v");
-                stream.Write(data, 0, data.Length);
+                    Byte[] data = Encoding.UTF8.GetBytes("v");
+                    stream.Write(data, 0, data.Length);
 
-                byte[] buffer = new byte[5];
-                stream.Read(buffer, 0, buffer.Length);
+                    byte[] buffer = new byte[5];
+                    stream.Read(buffer, 0, buffer.Length);
 
-                float version = BitConverter.ToSingle(buffer, 0);
+                    float version = BitConverter.ToSingle(buffer, 0);
 
-                stream.Close();
-                tcpClient.Close();
+                    stream.Close();
+                    tcpClient.Close();
 
-                return version.ToString().Trim();
+                    return version.ToString().Trim();
+                }
             }
             catch (Exception)
             {
@@ -62,35 +63,36 @@ namespace Locker_gui
         {
             try
             {
-                TcpClient tcpClient = new TcpClient();
-
-                var result = tcpClient.BeginConnect(Dns.GetHostAddresses(ipDomain)[0], 9080, null, null);
-                bool success = result.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(1));
-
-                if (!success)
+                using (TcpClient tcpClient = new TcpClient())
                 {
-                    throw new Exception("Failed to connect server");
-                }
-                tcpClient.SendTimeout = 2000;
-                tcpClient.ReceiveTimeout = 4000;
+                    var result = tcpClient.BeginConnect(Dns.GetHostAddresses(ipDomain)[0], 9080, null, null);
+                    bool success = result.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(1));
 
-                NetworkStream stream = tcpClient.GetStream();
-
-                Byte[] data = Encoding.UTF8.GetBytes("u");
-                stream.Write(data, 0, data.Length);
-
-                using (FileStream writefile = File.Create(Path.Combine(Application.StartupPath, "Update.zip")))
-                {
-                    int numByteRead;
-                    byte[] buffer = new byte[4096];
-
-                    while ((numByteRead = stream.Read(buffer, 0, buffer.Length)) != 0)
+                    if (!success)
                     {
-                        writefile.Write(buffer, 0, numByteRead);
+                        throw new Exception("Failed to connect server");
                     }
+                    tcpClient.SendTimeout = 2000;
+                    tcpClient.ReceiveTimeout = 4000;
+
+                    NetworkStream stream = tcpClient.GetStream();
+
+                    Byte[] data = Encoding.UTF8.GetBytes("u");
+                    stream.Write(data, 0, data.Length);
+
+                    using (FileStream writefile = File.Create(Path.Combine(Application.StartupPath, "Update.zip")))
+                    {
+                        int numByteRead;
+                        byte[] buffer = new byte[4096];
+
+                        while ((numByteRead = stream.Read(buffer, 0, buffer.Length)) != 0)
+                        {
+                            writefile.Write(buffer, 0, numByteRead);
+                        }
+                    }
+                    stream.Close();
+                    tcpClient.Close();
                 }
-                stream.Close();
-                tcpClient.Close();
 
                 if (!File.Exists(Path.Combine(Application.StartupPath, "Update.zip")))
                 {
