@@ -71,9 +71,12 @@ namespace Locker_gui
                     tempkey = registryKey.CreateSubKey("Temp", RegistryKeyPermissionCheck.ReadWriteSubTree);
                 }
 
-                foreach (string s in args)
+                using (tempkey)
                 {
-                    tempkey.SetValue(s, s);
+                    foreach (string s in args)
+                    {
+                        tempkey.SetValue(s, s);
+                    }
                 }
             }
         }
